@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public enum StatType 
+{
+	Cost,
+	UnitCreationCost,
+	ResourceGeneration,
+	MaxLife,
+	ConstructionTime,
+	MaxUnits,
+	Speed,
+	AttackRate,
+	AttackRange,
+	AttackDamage,
+	ProjectileCount,
+
+	/// <summary>
+	/// StatCount is the number of stats, not a real stat.
+	/// </summary>
+	StatCount
+}
