@@ -57,7 +57,7 @@ public class Builder : Unit
 		case BuilderState.Conquering:
 			{
 				MoveTo(hexcell);
-				if (hexcell.GetCellType() == HexCell.Type.Cell_Core)
+				if (hexcell.GetCellType() == HexcellType.Core)
 				{
 					
 					// The claim attempt is armed only when the clicked core has no owner. The
@@ -94,7 +94,7 @@ public class Builder : Unit
 				{
 					ChangeState(BuilderState.Idle);
 				}
-				else if (hexcell.GetCellType() != HexCell.Type.Cell_Core)
+				else if (hexcell.GetCellType() != HexcellType.Core)
 				{
 					ChangeState(BuilderState.Idle);
 				}

@@ -32,62 +32,70 @@ public class OwnershipsStats
 		// the end to pass.
 		m_stats[OwnershipType.Core][StatType.Cost]		= new List<float>(){ 0, 5, 7 }; 
 		m_stats[OwnershipType.Core][StatType.CoreHealth]	= new List<float>(){ 0, 0.075f, 0.1f };//%
-		m_stats[OwnershipType.Core][StatType.Build]	= new List<float>(){ 0, 850, 1700}; //Time to build
+		m_stats[OwnershipType.Core][StatType.ConstructionTime]	= new List<float>(){ 0, 850, 1700}; //Time to build
 		m_stats[OwnershipType.Core][StatType.Vision]	= new List<float>(){ 10, 25, 60};  //radius
+		m_stats[OwnershipType.Core][StatType.MaxLife]	= new List<float>(){ 0, 150, 250};
 		#endregion
 		#region FactoryBuilder
 		// FactoryBuilder has two levels; all its lists must keep two entries.
 		m_stats[OwnershipType.FactoryBuilder][StatType.Cost]		= new List<float>(){ 5, 10 }; 
-		m_stats[OwnershipType.FactoryBuilder][StatType.Build]		= new List<float>(){ 0, 300 }; 
+		m_stats[OwnershipType.FactoryBuilder][StatType.ConstructionTime]		= new List<float>(){ 0, 300 }; 
 		m_stats[OwnershipType.FactoryBuilder][StatType.Vision]		= new List<float>(){ 60, 90 }; 
-		m_stats[OwnershipType.FactoryBuilder][StatType.Offer]		= new List<float>(){ 0, 1};
-		m_stats[OwnershipType.FactoryBuilder][StatType.Health]	= new List<float>(){ 0, 1000};
+		m_stats[OwnershipType.FactoryBuilder][StatType.MaxUnits]		= new List<float>(){ 0, 1};
+		m_stats[OwnershipType.FactoryBuilder][StatType.MaxLife]	= new List<float>(){ 0, 1000};
 		#endregion
 		#region FactoryPulsar
 		// Factory kinds here have four levels (index 0 to 3); adding a level means extending every
 		// list of the kind.
 		m_stats[OwnershipType.FactoryPulsar][StatType.Cost]		= new List<float>(){ 1, 2, 2, 2 }; 
-		m_stats[OwnershipType.FactoryPulsar][StatType.Offer]		= new List<float>(){ 0, 1, 2, 3 };
-		m_stats[OwnershipType.FactoryPulsar][StatType.Build]		= new List<float>(){ 0, 175, 225, 300 }; 
+		m_stats[OwnershipType.FactoryPulsar][StatType.MaxUnits]		= new List<float>(){ 0, 1, 2, 3 };
+		m_stats[OwnershipType.FactoryPulsar][StatType.ConstructionTime]		= new List<float>(){ 0, 175, 225, 300 }; 
 		m_stats[OwnershipType.FactoryPulsar][StatType.Vision]		= new List<float>(){ 20, 30, 60, 150 }; 
-		m_stats[OwnershipType.FactoryPulsar][StatType.Health]		= new List<float>(){ 0, 55, 95, 100 };
+		m_stats[OwnershipType.FactoryPulsar][StatType.MaxLife]		= new List<float>(){ 0, 55, 95, 100 };
 		#endregion
 		#region FactoryStinger
 		m_stats[OwnershipType.FactoryStinger][StatType.Cost]		= new List<float>(){ 1, 3, 3, 3 }; 
-		m_stats[OwnershipType.FactoryStinger][StatType.Offer]		= new List<float>(){ 0, 1, 2, 3 };
-		m_stats[OwnershipType.FactoryStinger][StatType.Build]		= new List<float>(){ 0, 150, 200, 300 }; 
+		m_stats[OwnershipType.FactoryStinger][StatType.MaxUnits]		= new List<float>(){ 0, 1, 2, 3 };
+		m_stats[OwnershipType.FactoryStinger][StatType.ConstructionTime]		= new List<float>(){ 0, 150, 200, 300 }; 
 		m_stats[OwnershipType.FactoryStinger][StatType.Vision]		= new List<float>(){ 15, 45, 80, 190 }; 
-		m_stats[OwnershipType.FactoryStinger][StatType.Health]		= new List<float>(){ 0, 60, 105, 105 };
+		m_stats[OwnershipType.FactoryStinger][StatType.MaxLife]		= new List<float>(){ 0, 60, 105, 105 };
 		#endregion
 		#region Wall
 		m_stats[OwnershipType.Wall][StatType.Cost]		= new List<float>(){ 1, 0}; 
-		m_stats[OwnershipType.Wall][StatType.Build]		= new List<float>(){ 0, 400}; 
+		m_stats[OwnershipType.Wall][StatType.ConstructionTime]		= new List<float>(){ 0, 400}; 
 		m_stats[OwnershipType.Wall][StatType.Vision]		= new List<float>(){ 20, 20}; 
+		m_stats[OwnershipType.Wall][StatType.MaxLife]		= new List<float>(){ 0, 150};
 		#endregion
 		#region Builder
 		// Builder has no Cost entry, so GetStatCount throws for it; the same holds for Pulsar and
 		// Stinger.
-		m_stats[OwnershipType.Builder][StatType.Build]		= new List<float>(){ 200, 300, 400}; 
+		m_stats[OwnershipType.Builder][StatType.ConstructionTime]		= new List<float>(){ 200, 300, 400}; 
 		m_stats[OwnershipType.Builder][StatType.Vision]		= new List<float>(){ 20, 50, 90}; 
 		m_stats[OwnershipType.Builder][StatType.TerrainCost]		= new List<float>(){ 0.2f, 0.2f, 0.2f};
+		m_stats[OwnershipType.Builder][StatType.MaxLife]		= new List<float>(){ 30, 40, 50};
+		m_stats[OwnershipType.Builder][StatType.Speed]		= new List<float>(){ 0.5f, 0.5f, 0.5f};
 		#endregion
 		#region Pulsar
-		m_stats[OwnershipType.Pulsar][StatType.Attack]		= new List<float>(){ 10, 10, 10}; 
-		m_stats[OwnershipType.Pulsar][StatType.Build]		= new List<float>(){ 50, 100, 100}; 
+		m_stats[OwnershipType.Pulsar][StatType.AttackDamage]		= new List<float>(){ 10, 10, 10}; 
+		m_stats[OwnershipType.Pulsar][StatType.ConstructionTime]		= new List<float>(){ 50, 100, 100}; 
 		m_stats[OwnershipType.Pulsar][StatType.AttackRange]		= new List<float>(){ 1.6f, 1.7f, 1.85f}; 
 		m_stats[OwnershipType.Pulsar][StatType.Vision]		= new List<float>(){ 15, 30, 45}; 
 		m_stats[OwnershipType.Pulsar][StatType.TerrainCost]		= new List<float>(){ 1, 1, 1}; 
-		m_stats[OwnershipType.Pulsar][StatType.AttackSpeed]		= new List<float>(){ 1, 1, 1}; 
+		m_stats[OwnershipType.Pulsar][StatType.AttackRate]		= new List<float>(){ 1, 1, 1}; 
+		m_stats[OwnershipType.Pulsar][StatType.MaxLife]		= new List<float>(){ 50, 60, 70};
+		m_stats[OwnershipType.Pulsar][StatType.Speed]		= new List<float>(){ 0.8f, 0.8f, 0.8f};
 
 		#endregion
 		#region Stinger
-		m_stats[OwnershipType.Stinger][StatType.Attack]		= new List<float>(){ 10, 10, 10}; 
-		m_stats[OwnershipType.Stinger][StatType.Build]		= new List<float>(){ 50, 100, 150}; 
+		m_stats[OwnershipType.Stinger][StatType.AttackDamage]		= new List<float>(){ 10, 10, 10}; 
+		m_stats[OwnershipType.Stinger][StatType.ConstructionTime]		= new List<float>(){ 50, 100, 150}; 
 		m_stats[OwnershipType.Stinger][StatType.AttackRange]		= new List<float>(){ 1.7f, 1.85f, 2.1f}; 
 		m_stats[OwnershipType.Stinger][StatType.Vision]		= new List<float>(){ 17, 35, 45}; 
 		m_stats[OwnershipType.Stinger][StatType.TerrainCost]		= new List<float>(){ 0.8f, 0.8f, 0.8f}; 
-		m_stats[OwnershipType.Stinger][StatType.AttackSpeed]		= new List<float>(){ 2, 2, 2}; 
+		m_stats[OwnershipType.Stinger][StatType.AttackRate]		= new List<float>(){ 2, 2, 2}; 
 		m_stats[OwnershipType.Stinger][StatType.Bounces]		= new List<float>(){ 1, 3, 5}; 
+		m_stats[OwnershipType.Stinger][StatType.MaxLife]		= new List<float>(){ 40, 50, 60};
+		m_stats[OwnershipType.Stinger][StatType.Speed]		= new List<float>(){ 1, 1, 1};
 		#endregion
 		#endregion
 		//We want to verify

@@ -529,7 +529,7 @@ public class PlayerController : PlayerBase
             List<StaticTerrain<HexCell>.ListElement> pendent = new List<StaticTerrain<HexCell>.ListElement>();
             StaticTerrain<HexCell>.AStar_Result result = GameLogic.m_instance.m_world.m_staticTerrain.ComputeOptimalPath(terrainNode, m_overHexcell.TerrainNode, true, 0, GameLogic.m_instance.m_world.DistanceHeuristic, 1f, ref explored, ref pendent);
 
-            if (result == StaticTerrain<HexCell>.AStar_Result.Success)
+            if (result == StaticTerrain<HexCell>.AStar_Result.AStar_Result_Succeeded)
             {
                 pathfindingResults.Add(GameLogic.m_instance.m_world.m_staticTerrain.RetrieveValidPath(explored));
             }

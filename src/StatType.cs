@@ -13,6 +13,10 @@ public enum StatType
 	AttackRange,
 	AttackDamage,
 	ProjectileCount,
+	Vision,
+	CoreHealth,
+	TerrainCost,
+	Bounces,
 
 	/// <summary>
 	/// StatCount is the number of stats, not a real stat.

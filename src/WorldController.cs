@@ -337,7 +337,7 @@ public class WorldController : MonoBehaviour
                 StaticTerrain<HexCell>.AStar_Result result =
                     auxStaticTerrain.ComputeOptimalPath(hex.TerrainNode, hex2.TerrainNode, true, 6,
                     GameLogic.m_instance.m_world.DistanceHeuristic, 1, ref auxClosedList, ref auxOpenList);
-                if (result == StaticTerrain<HexCell>.AStar_Result.Complete)
+                if (result == StaticTerrain<HexCell>.AStar_Result.AStar_Result_Succeeded)
                 {
                     changed = true;
                     possiblePath.RemoveAt(i);
@@ -381,7 +381,7 @@ public class WorldController : MonoBehaviour
                 StaticTerrain<HexCell>.AStar_Result result =
                     auxStaticTerrain.ComputeOptimalPath(hex.TerrainNode, hex2.TerrainNode, true, 20,
                     GameLogic.m_instance.m_world.DistanceHeuristic, 1, ref auxClosedList, ref auxOpenList);
-                if (result != StaticTerrain<HexCell>.AStar_Result.Complete)
+                if (result != StaticTerrain<HexCell>.AStar_Result.AStar_Result_Succeeded)
                 {
                     found = true;
                     out_hex = hex;
@@ -639,6 +639,8 @@ public class WorldController : MonoBehaviour
 
     public void AddHexagonToBeDestroyed(HexCell hexcell)
     {
+        // A cell is queued once: queued again, it moves to the end, to be destroyed next.
+        m_toDestroyHexagons.Remove(hexcell.Coordinate);
         m_toDestroyHexagons.Add(hexcell.Coordinate);
     }
 
@@ -860,5 +862,14 @@ public class WorldController : MonoBehaviour
         AssignHexcellFrequencies();
         ReconstructToUpdateHexcellList();
         m_toDestroyHexagons.Clear();
+
+        if (m_worldDestructionEnabled)
+        {
+            foreach (HexCell hexcell in m_toUpdateHexcells)
+            {
+                AddHexagonToBeDestroyed(hexcell);
+            }
+            SetUpWorldDestruction();
+        }
     }
 }
