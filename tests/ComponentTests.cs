@@ -112,7 +112,7 @@ public class ComponentTests
         GameObject needle = new GameObject("needle");
         needle.transform.parent = clockObject.transform;
         Serialized.Set(clock, "m_needleRotor", needle);
-        clockObject.transform.localScale = Vector3.zero;
+        clockObject.transform.localScale = new Vector3();
         clockObject.SetActive(true);
         int ends = 0;
         clock.OnClockEnd += c => ends++;
@@ -133,7 +133,7 @@ public class ComponentTests
         clock.SetTime(5);
         Program.Frames(3);
         clock.HideClock();
-        Assert.Equal(Vector3.zero, clockObject.transform.localScale);
+        Assert.Equal(new Vector3(), clockObject.transform.localScale);
     }
 
     [Fact]
@@ -159,7 +159,7 @@ public class ComponentTests
         Input.mousePosition = camera.WorldToScreenPoint(new Vector3(3, 0, 3));
         Program.Frames(1);
         Assert.Equal(button.m_idleColor, buttonObject.renderer.material.color);
-        Input.mousePosition = camera.WorldToScreenPoint(Vector3.zero);
+        Input.mousePosition = camera.WorldToScreenPoint(new Vector3());
         Program.Frames(1);
         Assert.True(button.OnEnter());
         Assert.Equal(button.m_overColor, buttonObject.renderer.material.color);

@@ -159,7 +159,7 @@ public class GameTests
         Play.Load();
         Play.Seconds(5.5f);
         Fighter unit = Play.Owned<Fighter>(Play.Human)[0];
-        Assert.NotEqual(Vector3.zero, Serialized.Get<Vector3>(unit, "m_separationVector"));
+        Assert.NotEqual(new Vector3(), Serialized.Get<Vector3>(unit, "m_separationVector"));
 
         Play.Click(unit.CurrentHexcell);
         HexCell target = Play.Cell(-1, 1);

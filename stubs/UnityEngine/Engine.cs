@@ -273,7 +273,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float time { get; internal set; }
+        internal static float time { get; set; }
         public static float fixedDeltaTime = 0.02f;
         public static float timeScale = 1.0f;
     }

@@ -244,7 +244,7 @@ namespace UnityEngine
         public bool mute;
         private float m_playStart = -1;
 
-        public bool isPlaying
+        internal bool isPlaying
         {
             get { return m_playStart >= 0 && clip != null && (Time.time - m_playStart) * clip.m_frequency < clip.samples; }
         }

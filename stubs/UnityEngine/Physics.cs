@@ -113,8 +113,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
-        public float distance;
+        internal float distance;
     }
 
     public static class Physics
@@ -138,7 +137,6 @@ namespace UnityEngine
                     found = true;
                     hitInfo.collider = box;
                     hitInfo.distance = distance;
-                    hitInfo.point = ray.GetPoint(distance);
                 }
             }
             return found;

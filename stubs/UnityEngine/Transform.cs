@@ -67,7 +67,7 @@ namespace UnityEngine
             set { m_localRotation = m_parent != null ? Quaternion.Inverse(m_parent.rotation) * value : value; }
         }
 
-        public Vector3 lossyScale
+        internal Vector3 lossyScale
         {
             get { return m_parent != null ? Vector3.Scale(m_parent.lossyScale, m_localScale) : m_localScale; }
         }
@@ -78,12 +78,12 @@ namespace UnityEngine
             set { rotation = Quaternion.LookRotation(value); }
         }
 
-        public Vector3 right
+        internal Vector3 right
         {
             get { return rotation * Vector3.right; }
         }
 
-        public Vector3 up
+        internal Vector3 up
         {
             get { return rotation * Vector3.up; }
         }
@@ -95,13 +95,13 @@ namespace UnityEngine
                 rotation = Quaternion.LookRotation(direction);
         }
 
-        public Vector3 TransformPoint(Vector3 point)
+        internal Vector3 TransformPoint(Vector3 point)
         {
             Vector3 local = m_localRotation * Vector3.Scale(m_localScale, point) + m_localPosition;
             return m_parent != null ? m_parent.TransformPoint(local) : local;
         }
 
-        public Vector3 InverseTransformPoint(Vector3 point)
+        internal Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 local = (m_parent != null ? m_parent.InverseTransformPoint(point) : point) - m_localPosition;
             local = Quaternion.Inverse(m_localRotation) * local;
