@@ -44,12 +44,7 @@ public static class Program
                 case "click": Press(0, Cell(words, 1), Cell(words, 1)); break;
                 case "drag": Press(0, Cell(words, 1), Cell(words, 3)); break;
                 case "order": Press(1, Cell(words, 1), Cell(words, 1)); break;
-                case "key":
-                    Input.SetKey(Key(words[1]), true);
-                    Frames(1);
-                    Input.SetKey(Key(words[1]), false);
-                    Frames(1);
-                    break;
+                case "key": Tap(Key(words[1])); break;
                 case "hold": Input.SetKey(Key(words[1]), true); break;
                 case "lift": Input.SetKey(Key(words[1]), false); break;
                 case "mouse": Input.mousePosition = new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0); break;
@@ -82,6 +77,17 @@ public static class Program
         if (hexcell == null)
             throw new ArgumentException("no cell (" + coordinate.x + "," + coordinate.y + ") on the map");
         return Camera.main.WorldToScreenPoint(hexcell.transform.position);
+    }
+
+    /// <summary>
+    /// The key is down for one frame and up the next.
+    /// </summary>
+    public static void Tap(KeyCode key)
+    {
+        Input.SetKey(key, true);
+        Frames(1);
+        Input.SetKey(key, false);
+        Frames(1);
     }
 
     /// <summary>

@@ -49,14 +49,16 @@ public abstract class Building : Ownership {
     }
 
     /// <summary>
-    /// Starts building the next level, unless one is already running or this is the last level.
+    /// Starts building the next level, unless one is already running or this is the last level;
+    /// true when it started.
     /// </summary>
-    public void IncreaseBuildLevel() {
+    public bool IncreaseBuildLevel() {
         if (m_inConstruction || GetLevel() >= m_maxLevel - 1)
-            return;
+            return false;
 
         m_inConstruction = true;
         m_remainingConstructionTime = ConstructionTime;
+        return true;
     }
 
     public void IncreaseLevel() {

@@ -20,10 +20,8 @@ public class Core : Building {
     public void GainResources(float resources) {
         m_resources += resources;
 
-        if (m_resources >= Cost && GetLevel() < GetMaxLevel() - 1 && !InConstruction) {
+        if (m_resources >= Cost && IncreaseBuildLevel())
             m_resources -= Cost;
-            IncreaseBuildLevel();
-        }
     }
 
     private List<HexCell> GetClusterHexcells() {

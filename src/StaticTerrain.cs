@@ -116,11 +116,11 @@ public class StaticTerrain<T>
             openList.Add(first);
         }
 
+        if (closedList.Exists(element => element.toIndex_ == end))
+            return AStar_Result.AStar_Result_Succeeded;
+
         for (int steps = 0; maxSteps == 0 || steps < maxSteps; steps++)
         {
-            if (closedList.Exists(element => element.toIndex_ == end))
-                return AStar_Result.AStar_Result_Succeeded;
-
             if (openList.Count == 0)
                 return AStar_Result.AStar_Result_Failed;
 
@@ -134,6 +134,9 @@ public class StaticTerrain<T>
             ListElement current = openList[best];
             openList.RemoveAt(best);
             closedList.Add(current);
+
+            if (current.toIndex_ == end)
+                return AStar_Result.AStar_Result_Succeeded;
 
             foreach (Edge edge in edges_)
             {
@@ -153,9 +156,6 @@ public class StaticTerrain<T>
                     openList[open] = next;
             }
         }
-
-        if (closedList.Exists(element => element.toIndex_ == end))
-            return AStar_Result.AStar_Result_Succeeded;
 
         return openList.Count == 0 ? AStar_Result.AStar_Result_Failed : AStar_Result.AStar_Result_Waiting;
     }

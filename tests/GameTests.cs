@@ -27,10 +27,8 @@ public class GameTests
                 Assert.IsType<Wall>(cell.GetCreatedBuilding());
         }
 
-        List<StaticTerrain<HexCell>.ListElement> closed = new List<StaticTerrain<HexCell>.ListElement>(), open = new List<StaticTerrain<HexCell>.ListElement>();
-        HexCell from = Play.Cell(-7, 4), to = Play.Cell(7, -4);
-        Assert.Equal(StaticTerrain<HexCell>.AStar_Result.AStar_Result_Succeeded,
-            world.m_staticTerrain.ComputeOptimalPath(from.TerrainNode, to.TerrainNode, true, 0, world.DistanceHeuristic, 1, ref closed, ref open));
+        HexCell from = Play.Cell(-7, 4);
+        Assert.Equal(StaticTerrain<HexCell>.AStar_Result.AStar_Result_Succeeded, Play.Search(from, Play.Cell(7, -4)));
 
         Assert.Equal(0, Play.Cell(0, 0).m_assignedFrequencyIndex);
         Assert.True(from.m_assignedFrequencyIndex > 0);
@@ -84,9 +82,7 @@ public class GameTests
 
         Wall wall = Play.Owned<Wall>(human).First(w => w.GetLevel() == 1);
         HexCell next = Play.World.GetHexCells(wall.GetHexCoordinate(), 1).First(cell => !(cell.GetCreatedBuilding() is Wall));
-        List<StaticTerrain<HexCell>.ListElement> closed = new List<StaticTerrain<HexCell>.ListElement>(), open = new List<StaticTerrain<HexCell>.ListElement>();
-        Assert.Equal(StaticTerrain<HexCell>.AStar_Result.AStar_Result_Failed,
-            Play.World.m_staticTerrain.ComputeOptimalPath(next.TerrainNode, wall.GetParentHexcell().TerrainNode, true, 0, Play.World.DistanceHeuristic, 1, ref closed, ref open));
+        Assert.Equal(StaticTerrain<HexCell>.AStar_Result.AStar_Result_Failed, Play.Search(next, wall.GetParentHexcell()));
 
         // The builder factory made its builder and turned into a wall.
         Assert.Equal(2, Play.Owned<Builder>(human).Count);

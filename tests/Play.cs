@@ -68,10 +68,16 @@ static class Play
 
     public static void Tap(KeyCode key)
     {
-        Input.SetKey(key, true);
-        Program.Frames(1);
-        Input.SetKey(key, false);
-        Program.Frames(1);
+        Program.Tap(key);
+    }
+
+    /// <summary>
+    /// A whole A* search over the map, from one cell to another.
+    /// </summary>
+    public static StaticTerrain<HexCell>.AStar_Result Search(HexCell from, HexCell to)
+    {
+        List<StaticTerrain<HexCell>.ListElement> closed = new List<StaticTerrain<HexCell>.ListElement>(), open = new List<StaticTerrain<HexCell>.ListElement>();
+        return World.m_staticTerrain.ComputeOptimalPath(from.TerrainNode, to.TerrainNode, true, 0, World.DistanceHeuristic, 1, ref closed, ref open);
     }
 
     /// <summary>

@@ -34,7 +34,7 @@ namespace UnityEngine
         internal static int s_frameCount;
         internal static bool s_inFrame;
 
-        private static Dictionary<string, MethodInfo> s_messages = new Dictionary<string, MethodInfo>();
+        private static Dictionary<(Type, string), MethodInfo> s_messages = new Dictionary<(Type, string), MethodInfo>();
 
         /// <summary>
         /// Calls the most derived parameterless method of that name, whatever its access. An
@@ -43,13 +43,12 @@ namespace UnityEngine
         internal static void Send(MonoBehaviour target, string message)
         {
             Type type = target.GetType();
-            string key = type.FullName + "." + message;
             MethodInfo method;
-            if (!s_messages.TryGetValue(key, out method))
+            if (!s_messages.TryGetValue((type, message), out method))
             {
                 for (Type t = type; method == null && t != typeof(MonoBehaviour); t = t.BaseType)
                     method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                s_messages[key] = method;
+                s_messages[(type, message)] = method;
             }
             if (method == null)
                 return;

@@ -267,11 +267,12 @@ namespace UnityEngine
         /// </summary>
         public void GetOutputData(float[] samples, int channel)
         {
-            int position = isPlaying ? (int)((Time.time - m_playStart) * clip.m_frequency) : 0;
+            bool playing = isPlaying;
+            int position = playing ? (int)((Time.time - m_playStart) * clip.m_frequency) : 0;
             for (int i = 0; i < samples.Length; i++)
             {
                 int index = position - samples.Length + i;
-                samples[i] = isPlaying && index >= 0 ? clip.m_data[index * clip.m_channels + channel] : 0;
+                samples[i] = playing && index >= 0 ? clip.m_data[index * clip.m_channels + channel] : 0;
             }
         }
     }
