@@ -437,8 +437,9 @@ public abstract class Unit : Ownership
 			}
 		}
 		
-		// Fires only on the transition into arrival, not on every frame the unit stays there.
-		if(OnUnitArrivedDestination != null && previousArrival != m_arrivedToTarget && m_arrivedToTarget)
+		// Fires only on the transition into arrival, not on every frame the unit stays there, and not
+		// while the path to a new target is still being searched.
+		if(OnUnitArrivedDestination != null && previousArrival != m_arrivedToTarget && m_arrivedToTarget && m_pathfindingResult != StaticTerrain<HexCell>.AStar_Result.AStar_Result_Waiting)
 		{
 			OnUnitArrivedDestination(this, GetHexcell());
 		}

@@ -181,17 +181,18 @@ public class GameTests
     public void Conquest_ABuilderClaimsAFreeCoreThatCanBeClaimedAgainAfterItDies()
     {
         Play.Load();
-        Program.Frames(3);
+        Program.Frames(200);
         PlayerController human = Play.Human;
         Builder builder = Play.Owned<Builder>(human)[1];
         Assert.Equal(BuilderState.Idle, builder.State);
-        Core core = (Core)Play.Cell(-3, 7).GetCreatedBuilding();
+        // A far core: the path takes several frames to find.
+        Core core = (Core)Play.Cell(-4, -3).GetCreatedBuilding();
         Assert.Null(core.GetPlayer());
 
         Play.Click(builder.GetHexcell());
         Play.Order(core.GetParentHexcell());
         Assert.Equal(BuilderState.LookingForConquering, builder.State);
-        Play.Seconds(20);
+        Play.Seconds(30);
         Assert.Equal(BuilderState.Established, builder.State);
         Assert.Same(human, core.GetPlayer());
         Assert.Equal(1, core.GetLevel());
