@@ -47,7 +47,13 @@ public static class Program
                 case "key": Tap(Key(words[1])); break;
                 case "hold": Input.SetKey(Key(words[1]), true); break;
                 case "lift": Input.SetKey(Key(words[1]), false); break;
-                case "mouse": Input.mousePosition = new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0); break;
+                case "mouse": Input.mousePosition = Point(words, 1); break;
+                case "pan": Press(2, Point(words, 1), Point(words, 3)); break;
+                case "wheel":
+                    Input.SetAxis("Mouse ScrollWheel", float.Parse(words[1]));
+                    Frames(1);
+                    Input.SetAxis("Mouse ScrollWheel", 0);
+                    break;
                 case "show": Console.Write(Show()); break;
                 default: Console.Error.WriteLine("unknown command: " + string.Join(" ", words)); break;
             }
@@ -66,6 +72,11 @@ public static class Program
     private static Vector3 Cell(string[] words, int index)
     {
         return ScreenPoint(new IntVector2(int.Parse(words[index]), int.Parse(words[index + 1])));
+    }
+
+    private static Vector3 Point(string[] words, int index)
+    {
+        return new Vector3(float.Parse(words[index]), float.Parse(words[index + 1]), 0);
     }
 
     /// <summary>
