@@ -154,7 +154,7 @@ public class Builder : Unit
 		
 	public override float GetStat(StatType type, int level)
 	{
-		return GameLogic.m_instance.m_stats.GetStat(OwnershipType.Builder, type, GetLevel());
+		return GameLogic.m_instance.m_stats.GetStat(OwnershipType.Builder, type, level);
 	}
 
 	/// <summary>

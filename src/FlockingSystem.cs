@@ -175,7 +175,7 @@ public class FlockingSystem : MonoBehaviour
 				Vector3 distance = neightbour.transform.position - m_flocks[i].transform.position;
 				
 				//removing my unit from the calculation
-				if (distance.sqrMagnitude >= 0.01f)
+				if (neightbour != m_flocks[i])
 				{
 					alignment += neightbour.m_direction;
 					alignment = alignment.normalized;

@@ -64,12 +64,12 @@ public class GameLogic : MonoBehaviour {
             GameObject baseBuilding = Instantiate(m_possibleOwnerships[0]) as GameObject;
             baseBuilding.transform.parent = player.transform;
 
-            IntVector2 position = m_world.m_centerList[Mathf.FloorToInt(UnityEngine.Random.value * m_world.m_centerList.Count)];
+            IntVector2 position = m_world.m_centerList[UnityEngine.Random.Range(0, m_world.m_centerList.Count)];
 
             // Rerolls until the center cell is unused. This never ends if there are more players
             // than entries in m_centerList.
             while (used.Contains(position)) {
-                position = m_world.m_centerList[Mathf.FloorToInt(UnityEngine.Random.value * m_world.m_centerList.Count)];
+                position = m_world.m_centerList[UnityEngine.Random.Range(0, m_world.m_centerList.Count)];
             }
 
             used.Add(position);

@@ -106,7 +106,8 @@ public class PlayerController : PlayerBase
                     m_SpawnFlag.SetActive(false);
                 }
 
-                m_selectedOwnerships.Add(ownership);
+                if (m_selectedOwnerships.Contains(ownership) == false)
+                    m_selectedOwnerships.Add(ownership);
                 ownership.Select();
             }
         }
@@ -115,10 +116,10 @@ public class PlayerController : PlayerBase
     public void RemoveSelectedOwnership(Ownership ownership)
     {
         ownership.UnSelect();
-        m_selectedOwnerships.Remove(ownership);
 
-        // Destroy all Slot Prefabs
-        DestroySlots();
+        // Destroy all Slot Prefabs, only when the ownership was selected
+        if (m_selectedOwnerships.Remove(ownership))
+            DestroySlots();
     }
 
     public List<Ownership> GetSelectedOwnerships()
@@ -457,8 +458,8 @@ public class PlayerController : PlayerBase
     }
 
     /// <summary>
-    /// Each ownership gets its own selection feedback child, parented after being placed at the
-    /// origin, and starts unselected.
+    /// Each ownership gets its own selection feedback child, placed at its origin after being
+    /// parented, and starts unselected.
     /// </summary>
     public override void GainOwnership(Ownership thing)
     {
@@ -471,8 +472,8 @@ public class PlayerController : PlayerBase
         base.GainOwnership(thing);
 
         thing.m_feedbackSelection = Instantiate(m_feedbackSelection) as GameObject;
-        thing.m_feedbackSelection.transform.localPosition = new Vector3(0, 0, 0);
         thing.m_feedbackSelection.transform.parent = thing.transform;
+        thing.m_feedbackSelection.transform.localPosition = new Vector3(0, 0, 0);
         thing.UnSelect();
     }
 

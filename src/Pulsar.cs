@@ -65,7 +65,7 @@ public class Pulsar : Fighter
 
 	public override float GetStat(StatType type, int level)
 	{
-		return GameLogic.m_instance.m_stats.GetStat(OwnershipType.Pulsar, type, GetLevel());
+		return GameLogic.m_instance.m_stats.GetStat(OwnershipType.Pulsar, type, level);
 	}
 	
 	public override void UpdateOffensiveBehavior()

@@ -131,7 +131,7 @@ public class Stinger : Fighter
 	
 	public override float GetStat(StatType type, int level)
 	{
-		return GameLogic.m_instance.m_stats.GetStat(OwnershipType.Stinger, type, GetLevel());
+		return GameLogic.m_instance.m_stats.GetStat(OwnershipType.Stinger, type, level);
 	}
 	
 	
@@ -172,7 +172,7 @@ public class Stinger : Fighter
 		if (enemiesInRadius.Count == 0) return;// no enemies, done here.
 		
 		// One random enemy in range is hit each attack tick.
-		int rndEnemy = Mathf.FloorToInt(Random.value * enemiesInRadius.Count);
+		int rndEnemy = Random.Range(0, enemiesInRadius.Count);
 		Attack(enemiesInRadius[rndEnemy]);
 	}
 	

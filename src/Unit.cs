@@ -291,7 +291,7 @@ public abstract class Unit : Ownership
 			if(!unit.gameObject.activeSelf)
 				continue;
 
-			m_separationVector -= (transform.position - unit.transform.position).normalized;
+			m_separationVector += (transform.position - unit.transform.position).normalized;
 
 			// Adds the negated running separation sum, not the neighbour's position, so cohesion
 			// is weighted toward earlier neighbours.

@@ -21,8 +21,8 @@ public class Vortex : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
         // ToEuler returns radians, while the Update loop feeds this value to Quaternion.Euler as
-        // degrees.
-        m_currentRotation = this.transform.rotation.ToEuler().y;
+        // degrees, so it is turned into degrees here.
+        m_currentRotation = this.transform.rotation.ToEuler().y * Mathf.Rad2Deg;
 	}
 	
 	// Update is called once per frame

@@ -183,7 +183,7 @@ public class WorldController : MonoBehaviour
             return null;
         }
 
-        return auxList[Mathf.FloorToInt(Random.value * auxList.Count)];
+        return auxList[Random.Range(0, auxList.Count)];
     }
 
     /// <summary>

@@ -139,7 +139,9 @@ public class GameTests
         Play.Click(fighters[0].CurrentHexcell);
         Assert.Equal(new Ownership[] { fighters[0] }, human.GetSelectedOwnerships());
         Assert.True(fighters[0].m_feedbackSelection.activeSelf);
+        Assert.Equal(fighters[0].transform.position, fighters[0].m_feedbackSelection.transform.position);
         Input.SetKey(KeyCode.LeftShift, true);
+        Play.Click(fighters[1].CurrentHexcell);
         Play.Click(fighters[1].CurrentHexcell);
         Input.SetKey(KeyCode.LeftShift, false);
         Assert.Equal(new Ownership[] { fighters[0], fighters[1] }, human.GetSelectedOwnerships());
@@ -156,6 +158,13 @@ public class GameTests
         Play.Seconds(5.5f);
         Fighter unit = Play.Owned<Fighter>(Play.Human)[0];
         Assert.NotEqual(new Vector3(), Serialized.Get<Vector3>(unit, "m_separationVector"));
+        // Separation steers away from the neighbours.
+        unit.UpdateFlocking();
+        Vector3 away = new Vector3();
+        foreach (Unit other in Play.Human.GetUnitsInRadius(unit.transform.position, 2f).Where(other => other != unit))
+            away += (unit.transform.position - other.transform.position).normalized;
+        Vector3 separation = Serialized.Get<Vector3>(unit, "m_separationVector");
+        Assert.True(away.x * separation.x + away.y * separation.y + away.z * separation.z > 0);
 
         Play.Click(unit.CurrentHexcell);
         HexCell target = Play.Cell(-1, 1);

@@ -93,6 +93,8 @@ public class RuleTests
                 prefab.SetUpStats(level);
                 Assert.True(level == 0 && building != null || prefab.Life > 0);
                 Assert.Equal(prefab.MaxLife, prefab.Life);
+                if (prefab is Unit)
+                    Assert.Equal(prefab.MaxLife, ((Unit)prefab).GetStat(StatType.MaxLife, level));
             }
         }
         Assert.DoesNotContain("Error", Play.Log);
