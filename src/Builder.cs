@@ -125,8 +125,8 @@ public class Builder : Unit
 		
 		// The angle grows by 3 radians per second, so one full orbit takes about 2.1 seconds.
 		m_neutronRotation += Time.deltaTime * 3.0f;
-		float val1 = Mathf.Sin(m_neutronRotation);
-		float val2 = Mathf.Cos(m_neutronRotation);
+		float sin = Mathf.Sin(m_neutronRotation);
+		float cos = Mathf.Cos(m_neutronRotation);
 		float radius = 1.0f;
 
 
@@ -134,18 +134,18 @@ public class Builder : Unit
 		// The three neutrons trace unit circles in the XY, YZ and ZX planes. The list needs at
 		// least three entries.
 		Vector3 neutronPosition = m_neutrons[0].transform.localPosition;
-		neutronPosition.x = val1 * radius;
-		neutronPosition.y = val2 * radius;
+		neutronPosition.x = sin * radius;
+		neutronPosition.y = cos * radius;
 		neutronPosition.z = 0.0f;
 		m_neutrons[0].transform.localPosition = neutronPosition;
 		
-		neutronPosition.y = -val1 * radius;
-		neutronPosition.z = val2 * radius;
+		neutronPosition.y = -sin * radius;
+		neutronPosition.z = cos * radius;
 		neutronPosition.x = 0.0f;
 		m_neutrons[1].transform.localPosition = neutronPosition;
 		
-		neutronPosition.z = val1 * radius;
-		neutronPosition.x = val2 * radius;
+		neutronPosition.z = sin * radius;
+		neutronPosition.x = cos * radius;
 		neutronPosition.y = 0.0f;
 		
 		

@@ -99,19 +99,19 @@ public class ButtonScript : MonoBehaviour {
     /// </summary>
     public bool InsideButton(Vector2 position) {
         //Raycast from camera
-        Ray r;
+        Ray ray;
         if (m_customCamera) {
-            r = m_customCamera.ScreenPointToRay(InputController.m_instance.GetCursorPosition());
+            ray = m_customCamera.ScreenPointToRay(InputController.m_instance.GetCursorPosition());
         }
         else {
-            r = InputController.m_instance.GetRayToWorld();
+            ray = InputController.m_instance.GetRayToWorld();
         }
 
         RaycastHit hit;
         
         // Only colliders on m_guiLayerMask are tested. The nearest hit must be this object, so a
         // button behind another button is never inside.
-        if (Physics.Raycast(r, out hit, Mathf.Infinity, m_guiLayerMask)) {
+        if (Physics.Raycast(ray, out hit, Mathf.Infinity, m_guiLayerMask)) {
             if (hit.collider.gameObject == this.gameObject) {
                 return true;
             }

@@ -79,9 +79,9 @@ public class CameraScript : MonoBehaviour {
             }
         }
 
-        float f = Input.GetAxis("Mouse ScrollWheel");
+        float scroll = Input.GetAxis("Mouse ScrollWheel");
         // Zoom moves along the view direction, so it also shifts x and z, not just height.
-        m_desiredCameraPosition += transform.forward * f * 4;
+        m_desiredCameraPosition += transform.forward * scroll * 4;
 
         // Keeps the height between 1 and 8.
         m_desiredCameraPosition.y = Mathf.Clamp(m_desiredCameraPosition.y, 1.0f, 8);

@@ -51,12 +51,12 @@ public class Clock : MonoBehaviour {
     }
 
     void Fancy() {
-        float a = transform.localScale.x + m_showState * m_fancySpeed * Time.deltaTime;
+        float scale = transform.localScale.x + m_showState * m_fancySpeed * Time.deltaTime;
 
-        transform.localScale = new Vector3(a, a, a);
+        transform.localScale = new Vector3(scale, scale, scale);
 
         // The scale can overshoot past 0 or 1 by one frame's step before it stops.
-        if (a <= 0 || a >= 1) {
+        if (scale <= 0 || scale >= 1) {
             m_showState = 0;
         }
     }

@@ -49,10 +49,10 @@ public abstract class Factory : Building {
     /// m_activeUnits while the loop runs.
     /// </summary>
     private void DestroyActiveUnits() {
-        List<Unit> tmp = new List<Unit>();
-        tmp.AddRange(m_activeUnits);
+        List<Unit> copy = new List<Unit>();
+        copy.AddRange(m_activeUnits);
 
-        foreach (Unit u in tmp) {
+        foreach (Unit u in copy) {
             // Clearing the back reference first keeps the dying unit from calling back into this
             // factory during ApplyDamage.
             u.SourceFactory = null;

@@ -209,12 +209,12 @@ public class HexCell : MonoBehaviour
 
 		m_type = newType;
 		SetIconColor(new Color(0.2f,0.2f,0.2f));
-		BuildingConfiguration b = GameLogic.m_instance.m_world.GetBuildingConfiguration(m_type);
-		m_icon.renderer.material.mainTexture = b.m_texture;
-		m_icon.renderer.material.SetTexture("_BorderTex", b.m_glowTexture);
+		BuildingConfiguration configuration = GameLogic.m_instance.m_world.GetBuildingConfiguration(m_type);
+		m_icon.renderer.material.mainTexture = configuration.m_texture;
+		m_icon.renderer.material.SetTexture("_BorderTex", configuration.m_glowTexture);
 
 
-		Building obj = b.m_script;
+		Building obj = configuration.m_script;
 		//Instantiate Prefab
 		m_createdBuilding = (GameObject.Instantiate(obj.gameObject) as GameObject).GetComponent<Building>();
 		// Prefixed with the cell name to keep instances told apart in the hierarchy.
@@ -226,7 +226,7 @@ public class HexCell : MonoBehaviour
 
 		// Set after the building is attached, since this setter may start a fade on the cell's own
 		// colours.
-		TargetColor = b.m_neutralColor;
+		TargetColor = configuration.m_neutralColor;
 
 
 		m_createdBuilding.SetActive(false);
@@ -300,8 +300,8 @@ public class HexCell : MonoBehaviour
 
 		m_Energized = false;
 		core.GetPlayer().RemoveOwnership(m_createdBuilding);
-		BuildingConfiguration b = GameLogic.m_instance.m_world.GetBuildingConfiguration(m_type);
-		TargetColor = b.m_neutralColor;
+		BuildingConfiguration configuration = GameLogic.m_instance.m_world.GetBuildingConfiguration(m_type);
+		TargetColor = configuration.m_neutralColor;
 
 		m_createdBuilding.OnUnEnergized();
 	}

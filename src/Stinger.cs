@@ -150,12 +150,12 @@ public class Stinger : Fighter
 		{
 			// The width shrinks with the time left. Half of it remaining gives 0.5 × 0.05, which
 			// is 0.025.
-			float val = (m_attackRayCurrentVisibilityTime / m_attackRayVisibilityTime);
+			float width = (m_attackRayCurrentVisibilityTime / m_attackRayVisibilityTime);
 			
-			val *= 0.05f;
+			width *= 0.05f;
 			foreach (LineRenderer line in m_fireFeedbackLineRenderers)
 			{
-				line.SetWidth(val, val);
+				line.SetWidth(width, width);
 			}
 			
 		}

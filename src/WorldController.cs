@@ -404,19 +404,19 @@ public class WorldController : MonoBehaviour
                     GameLogic.m_instance.m_world.DistanceHeuristic, 1, ref auxOpenList2, ref auxOpenList);
 
 
-            List<StaticTerrain<HexCell>.ListElement> list = new List<StaticTerrain<HexCell>.ListElement>();
+            List<StaticTerrain<HexCell>.ListElement> islandList;
 
             if (auxClosedList.Count > auxOpenList2.Count)
-                list = auxOpenList2;
+                islandList = auxOpenList2;
             else
-                list = auxClosedList;
+                islandList = auxClosedList;
 
-            foreach (StaticTerrain<HexCell>.ListElement index in list)
+            foreach (StaticTerrain<HexCell>.ListElement element in islandList)
             {
                 // Each cell gets a destroy delay between 1 and 2 and is marked, so a later check
                 // starting from it returns early.
-                auxStaticTerrain.GetNode(index.toIndex_).Destroy(Random.value +1);
-                auxStaticTerrain.GetNode(index.toIndex_).m_partOfAnIsland = true;
+                auxStaticTerrain.GetNode(element.toIndex_).Destroy(Random.value +1);
+                auxStaticTerrain.GetNode(element.toIndex_).m_partOfAnIsland = true;
             }
         }
 
@@ -431,7 +431,7 @@ public class WorldController : MonoBehaviour
             List<IntVector2> vec2List = GetCircularCoordinates(center, m_hexGroupSize);
 
             int choiceNumber = 1;
-            bool barracksMade = false;
+            bool builderFactoryMade = false;
 
             HexCell centerHex = GetHexCell(center);
             // The centre is set first. The j loop leaves it untouched so that it stays a Core.
@@ -455,9 +455,9 @@ public class WorldController : MonoBehaviour
                     HexCell hexCell = GetHexCell(coords);
 
                     int randomChoice = 4;
-                    bool flag = false;
+                    bool choiceAccepted = false;
 
-                    while (!flag)
+                    while (!choiceAccepted)
                     {
                         // Random.Range with ints excludes the upper bound, so values run from
                         // choiceNumber to Count - 1. The loop rejects 4, and rejects 2 once one
@@ -465,25 +465,25 @@ public class WorldController : MonoBehaviour
                         // HexcellType.
                         randomChoice = Random.Range(choiceNumber, m_buildingConfigurations.Count);
                         if (randomChoice == 4)
-                            flag = false;
-                        else if (randomChoice == 2 && barracksMade == true)
-                            flag = false;
+                            choiceAccepted = false;
+                        else if (randomChoice == 2 && builderFactoryMade == true)
+                            choiceAccepted = false;
                         else
-                            flag = true;
+                            choiceAccepted = true;
 
                         if (randomChoice == 2)
-                            barracksMade = true;
+                            builderFactoryMade = true;
                     }
                     hexCell.SetCellType((HexcellType)randomChoice);
                 }
             }
             // When no 2 was rolled, a random cell that is neither centre nor wall is overwritten
             // with a BuilderFactory.
-            if (!barracksMade)
+            if (!builderFactoryMade)
             {
                 IntVector2 randomIntVectorPos = new IntVector2();
-                bool flag = false;
-                while (!flag)
+                bool positionFound = false;
+                while (!positionFound)
                 {
                     randomIntVectorPos = vec2List[Random.Range(0, vec2List.Count)];
                     if (randomIntVectorPos.x == center.x && randomIntVectorPos.y == center.y)
@@ -491,7 +491,7 @@ public class WorldController : MonoBehaviour
                     else if (Mathf.Abs(randomIntVectorPos.x - center.x) == m_hexGroupSize ||
                         Mathf.Abs(randomIntVectorPos.y - center.y) == m_hexGroupSize)
                         continue;
-                    else flag = true;
+                    else positionFound = true;
                 }
                 HexCell hexCell = GetHexCell(randomIntVectorPos);
                 hexCell.SetCellType(HexcellType.BuilderFactory);
@@ -514,8 +514,8 @@ public class WorldController : MonoBehaviour
                 IntVector2 coords = vec2List[j];
 
                 HexCell currHex = GetHexCell(coords);
-                int index = Mathf.FloorToInt((currHex.transform.position.magnitude));
-                currHex.m_assignedFrequencyIndex = Mathf.FloorToInt((float)index / totalSize * GameLogic.m_instance.m_soundController.FrequencyCount);
+                int distance = Mathf.FloorToInt((currHex.transform.position.magnitude));
+                currHex.m_assignedFrequencyIndex = Mathf.FloorToInt((float)distance / totalSize * GameLogic.m_instance.m_soundController.FrequencyCount);
             }
         }
     }
