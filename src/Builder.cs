@@ -130,7 +130,6 @@ public class Builder : Unit
 		float radius = 1.0f;
 
 
-		Quaternion neutronRotation = Quaternion.Euler(0.0f, 0.0f, m_neutronRotation);
 		// The three neutrons trace unit circles in the XY, YZ and ZX planes. The list needs at
 		// least three entries.
 		Vector3 neutronPosition = m_neutrons[0].transform.localPosition;

@@ -58,7 +58,7 @@ public class GameLogic : MonoBehaviour {
         List<IntVector2> used = new List<IntVector2>();
 
         for (int i = 0; i < m_players.Count; i++) { 
-            GameObject player = m_players[i].gameObject;
+            GameObject player = m_players[i];
 
             // The first possible ownership is used as every player's starting base.
             GameObject baseBuilding = Instantiate(m_possibleOwnerships[0]) as GameObject;
@@ -134,7 +134,7 @@ public class GameLogic : MonoBehaviour {
 
     public float GetArmyRatio(PlayerBase p1, PlayerBase p2) {
         // Returns infinity or NaN when p2 has no units.
-        return (float)(p1.GetUnits().Count) / (float)(p2.GetUnits().Count);
+        return (float)p1.GetUnits().Count / p2.GetUnits().Count;
     }
 
     public void SetPause(bool pause) {
@@ -162,7 +162,7 @@ public class GameLogic : MonoBehaviour {
         bool player_lost = false;
 
         for (int i = 0; i < m_players.Count; i++) {
-            PlayerBase player = m_players[i].gameObject.GetComponent<PlayerBase>();
+            PlayerBase player = m_players[i].GetComponent<PlayerBase>();
 
             List<Ownership> properties = player.Ownerships;
 

@@ -214,9 +214,8 @@ public class HexCell : MonoBehaviour
 		m_icon.renderer.material.SetTexture("_BorderTex", configuration.m_glowTexture);
 
 
-		Building obj = configuration.m_script;
 		//Instantiate Prefab
-		m_createdBuilding = (GameObject.Instantiate(obj.gameObject) as GameObject).GetComponent<Building>();
+		m_createdBuilding = (GameObject.Instantiate(configuration.m_script.gameObject) as GameObject).GetComponent<Building>();
 		// Prefixed with the cell name to keep instances told apart in the hierarchy.
 		m_createdBuilding.name = this.name + "_" + m_createdBuilding.name;
 		m_createdBuilding.transform.parent = this.gameObject.transform;
@@ -354,7 +353,7 @@ public class HexCell : MonoBehaviour
 		}
 		m_iconLifeBar.renderer.enabled = true;
 		// Fill is the fraction of health left, e.g. 250 of 1000 gives 0.25.
-		float t = (float)m_createdBuilding.Life/(float)m_createdBuilding.MaxLife;
+		float t = (float)m_createdBuilding.Life/m_createdBuilding.MaxLife;
 		m_iconLifeBar.renderer.material.SetFloat("_FillAmount", t);
 		m_iconLifeBar.renderer.material.SetColor("_FillColor", m_targetColor);
 	}

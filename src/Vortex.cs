@@ -30,9 +30,7 @@ public class Vortex : MonoBehaviour {
         m_currentRotation += m_currentRotationSpeed * Time.deltaTime;
 
         // The 180 degree x flip is applied every frame, and only the y rotation accumulates.
-        Quaternion r = Quaternion.Euler(180, m_currentRotation, 0);
-
-        transform.localRotation = r;
+        transform.localRotation = Quaternion.Euler(180, m_currentRotation, 0);
 
         Color c = m_affectedRenderer.material.color;
 	}

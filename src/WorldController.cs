@@ -454,31 +454,31 @@ public class WorldController : MonoBehaviour
                 {
                     HexCell hexCell = GetHexCell(coords);
 
-                    int randomChoice = 4;
+                    int randomChoice = (int)HexcellType.Wall;
                     bool choiceAccepted = false;
 
                     while (!choiceAccepted)
                     {
                         // Random.Range with ints excludes the upper bound, so values run from
-                        // choiceNumber to Count - 1. The loop rejects 4, and rejects 2 once one
-                        // has been placed in this cluster. The result is cast straight to
-                        // HexcellType.
+                        // choiceNumber to Count - 1. The loop rejects a Wall, and rejects a
+                        // BuilderFactory once one has been placed in this cluster. The result is
+                        // cast straight to HexcellType.
                         randomChoice = Random.Range(choiceNumber, m_buildingConfigurations.Count);
-                        if (randomChoice == 4)
+                        if (randomChoice == (int)HexcellType.Wall)
                             choiceAccepted = false;
-                        else if (randomChoice == 2 && builderFactoryMade == true)
+                        else if (randomChoice == (int)HexcellType.BuilderFactory && builderFactoryMade == true)
                             choiceAccepted = false;
                         else
                             choiceAccepted = true;
 
-                        if (randomChoice == 2)
+                        if (randomChoice == (int)HexcellType.BuilderFactory)
                             builderFactoryMade = true;
                     }
                     hexCell.SetCellType((HexcellType)randomChoice);
                 }
             }
-            // When no 2 was rolled, a random cell that is neither centre nor wall is overwritten
-            // with a BuilderFactory.
+            // When no BuilderFactory was rolled, a random cell that is neither centre nor wall is
+            // overwritten with a BuilderFactory.
             if (!builderFactoryMade)
             {
                 IntVector2 randomIntVectorPos = new IntVector2();
@@ -514,8 +514,8 @@ public class WorldController : MonoBehaviour
                 IntVector2 coords = vec2List[j];
 
                 HexCell currHex = GetHexCell(coords);
-                int distance = Mathf.FloorToInt((currHex.transform.position.magnitude));
-                currHex.m_assignedFrequencyIndex = Mathf.FloorToInt((float)distance / totalSize * GameLogic.m_instance.m_soundController.FrequencyCount);
+                int distance = Mathf.FloorToInt(currHex.transform.position.magnitude);
+                currHex.m_assignedFrequencyIndex = Mathf.FloorToInt(distance / totalSize * GameLogic.m_instance.m_soundController.FrequencyCount);
             }
         }
     }
